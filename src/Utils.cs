@@ -1,0 +1,7 @@
+public static class Utils {
+
+    public static bool isNull(string s)
+    {
+        return string.IsNullOrEmpty(s);
+    }
+}
