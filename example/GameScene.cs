@@ -193,7 +193,8 @@ public static class GameScene
                 ParameterInfo[] parameters = method.GetParameters();
                 object[] args = new object[parameters.Length];
                 for (int i = 0; i < args.Length; i++) args[i] = Convert.ChangeType(words[i + 2], parameters[i].ParameterType, CultureInfo.InvariantCulture);
-                method.Invoke(aiming, args);
+                object answer = method.Invoke(aiming, args);
+                if (answer != null) Console.WriteLine(method.Name + ": " + answer);
                 break;
             default:
                 throw new FormatException("not a touch, wait, chat or call: " + line);
