@@ -169,7 +169,6 @@ public static class GameScene
     public static void Input(PlayerAiming aiming, string line)
     {
         string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0 || words[0].StartsWith("#")) return;
         switch (words[0])
         {
             case "down":

@@ -24,6 +24,7 @@ public class GameController : MonoBehaviour {
     void Awake()
     {
         _instance = this;
+        arrowCount = GameVar.gameMode == GameMode.VsOnline ? 2 * GameVar.roundCount : GameVar.roundCount;
     }
 
     public static GameController Instance()
@@ -34,7 +35,6 @@ public class GameController : MonoBehaviour {
     void Start()
     {
         GameVar.NewGame();
-        arrowCount = GameVar.gameMode == GameMode.VsOnline ? 2 * GameVar.roundCount : GameVar.roundCount;
         if (GameVar.gameMode == GameMode.Reward || GameVar.gameMode == GameMode.Gift)
         {
             playerAiming.SetBalloonCount(balloonCount);
