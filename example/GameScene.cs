@@ -39,8 +39,8 @@ public static class GameScene
         GameController gc = Child(scene, "GameController", Vector3.zero).AddComponent<GameController>();
         gc.soundManager = gc.gameObject.AddComponent<SoundManager>();
         gc.gameObject.AddComponent<AudioSource>();
-        gc.soundManager.clips = new AudioClip[4];
         string[] sounds = { "shoot", "shoot_long", "target", "perfect" };
+        gc.soundManager.clips = new AudioClip[sounds.Length];
         for (int i = 0; i < sounds.Length; i++)
         {
             gc.soundManager.clips[i] = new AudioClip();
@@ -100,7 +100,7 @@ public static class GameScene
         if (mode == GameMode.Reward || mode == GameMode.Gift)
         {
             // in front of the target: colour 0 on the straight shot, 1 to its left, 2 to its right
-            Vector3 front = RIG + (TARGET - RIG) * (17.5f / 18);
+            Vector3 front = RIG + (TARGET - RIG) * (17.5f / TARGET.z);
             for (int color = 0; color < gc.balloonCount; color++)
             {
                 Child(scene, "Balloon" + color, front + Vector3.right * (color == 1 ? -0.5f : color == 2 ? 0.5f : 0)).AddComponent<Balloon>().color = color;

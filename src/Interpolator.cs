@@ -7,7 +7,6 @@ public class Interpolator {
 
     public enum EaseType { Linear }
 
-    private EaseType easeType;
     private float from;
     private float to;
     private float duration;
@@ -16,7 +15,6 @@ public class Interpolator {
     public static Interpolator CREATE(EaseType easeType, float from, float to, float duration)
     {
         Interpolator interpolator = new Interpolator();
-        interpolator.easeType = easeType;
         interpolator.Init(from, to, duration);
         return interpolator;
     }

@@ -95,7 +95,6 @@ namespace UnityEngine
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static float Abs(float v) { return Math.Abs(v); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
-        public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Sin(float a) { return (float)Math.Sin(a); }
         public static float Tan(float a) { return (float)Math.Tan(a); }
         public static float Asin(float a) { return (float)Math.Asin(a); }
