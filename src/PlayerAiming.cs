@@ -1206,7 +1206,7 @@ public class PlayerAiming : MonoBehaviour {
                 else
                 {
                     spriteTimeCountingDownVs_add.gameObject.SetActive(false);
-                    spriteTimeCountingDown.fillAmount = time / TIME_TOTAL;
+                    spriteTimeCountingDownVs.fillAmount = time / TIME_TOTAL;
                     if (time < 1)
                     {
                         textTimeCountingDownVs.text = 0 + string.Format("{0:#.0}", time);
