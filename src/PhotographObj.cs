@@ -20,6 +20,6 @@ public class PhotographObj : MonoBehaviour {
 
     public void PhotoObject()
     {
-        curPhoto = new Texture();
+        curPhoto = new Texture2D(Screen.width, Screen.height);
     }
 }

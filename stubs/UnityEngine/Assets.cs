@@ -29,7 +29,15 @@ namespace UnityEngine
 
     public class Material : Object { }
 
-    public class Texture : Object { }
+    public class Texture : Object
+    {
+        protected Texture() { }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { }
+    }
 
     public class TrailRenderer : Component
     {
