@@ -2,6 +2,7 @@
 // the level would set them, the wind and the target's distance), one line of standard input at a
 // time (see GameScene.Input), printing after each what the screen shows.
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public static class Program
@@ -9,8 +10,8 @@ public static class Program
     public static void Main(string[] args)
     {
         PlayerAiming aiming = GameScene.Build(args.Length > 0 ? (GameMode)Enum.Parse(typeof(GameMode), args[0]) : GameMode.Vs);
-        if (args.Length > 1) GameVar.airSpeed = float.Parse(args[1]);
-        if (args.Length > 2) aiming.targetTransform.position = new Vector3(GameScene.TARGET.x, GameScene.TARGET.y, float.Parse(args[2]));
+        if (args.Length > 1) GameVar.airSpeed = float.Parse(args[1], CultureInfo.InvariantCulture);
+        if (args.Length > 2) aiming.targetTransform.position = new Vector3(GameScene.TARGET.x, GameScene.TARGET.y, float.Parse(args[2], CultureInfo.InvariantCulture));
         Console.WriteLine(GameScene.Show(aiming));
         string line;
         while ((line = Console.ReadLine()) != null)
