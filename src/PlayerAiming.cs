@@ -42,7 +42,7 @@ public class PlayerAiming : MonoBehaviour {
 	private Vector3 startArrowPosition;
 
 	private float timer;
-	private float timerxxx;
+	private float timerTotal;
 	private float arrowYOffset;
 	private bool showResulted = false;
 	private bool isHitGround = false;
@@ -616,7 +616,7 @@ public class PlayerAiming : MonoBehaviour {
         timer_vsonline = 0f;
 
         timer = 0f;//当前计时
-        timerxxx = 0f;//当前持续计时
+        timerTotal = 0f;//当前持续计时
         textConnectionIsSlow.SetActiveRecursively(false);
         Reset();
         DestroyAndDestoryArrows();
@@ -1050,25 +1050,25 @@ public class PlayerAiming : MonoBehaviour {
                     flyingEffect = 2;
                 }
 
-                float kkk = 0.4f * targetTransform.position.z / 20.0f; // 飞行时间
-                arrowInterpolator = Interpolator.CREATE(Interpolator.EaseType.Linear, 0, 1, kkk);
-                cameraSlowMoveEffect.InitSlowEffect(flyingEffect, kkk);
+                float flyingTime = 0.4f * targetTransform.position.z / 20.0f; // 飞行时间
+                arrowInterpolator = Interpolator.CREATE(Interpolator.EaseType.Linear, 0, 1, flyingTime);
+                cameraSlowMoveEffect.InitSlowEffect(flyingEffect, flyingTime);
 
 				if (flyingEffect == 0)
 				{
 					//飞行时间
-					arrowInterpolator.Update(kkk * 0.4f);
+					arrowInterpolator.Update(flyingTime * 0.4f);
 				}
 				else if (flyingEffect == 2)
                 {
                     //设置时间
-                    arrowInterpolator.Update(kkk * 0.02f);
+                    arrowInterpolator.Update(flyingTime * 0.02f);
                 }
             }
             else
             {
                 gameController.soundManager.PlaySound(SoundIds.SOUND_SHOOT);
-                float kkk = 0.5f;
+                float flyingTime = 0.5f;
 
 				// y 轴高飞行腾空
                 if (isDistanceNotEnough)
@@ -1079,14 +1079,14 @@ public class PlayerAiming : MonoBehaviour {
                 {
                     flyingEffect = 2;
                 }
-                targetAimSpeed = 0.3f * (targetAimAdjustPosition - startArrowPosition) / kkk;
+                targetAimSpeed = 0.3f * (targetAimAdjustPosition - startArrowPosition) / flyingTime;
 
 
                 if (targetAimAdjustPosition.y < 0)
                 {
-                    float ratioXX = startArrowPosition.y / (startArrowPosition.y - targetAimAdjustPosition.y);
+                    float ratioToGround = startArrowPosition.y / (startArrowPosition.y - targetAimAdjustPosition.y);
 					// 设置箭逐渐下降的x 值
-					targetAimAdjustPosition = MathUtil.LerpX(startArrowPosition, targetAimAdjustPosition, ratioXX);
+					targetAimAdjustPosition = MathUtil.LerpX(startArrowPosition, targetAimAdjustPosition, ratioToGround);
                     isHitGround = true;
                 }
                 else
@@ -1094,9 +1094,9 @@ public class PlayerAiming : MonoBehaviour {
                     isHitGround = false;
                 }
 
-                arrowInterpolator = Interpolator.CREATE(Interpolator.EaseType.Linear, 0, 1, kkk);
-                cameraSlowMoveEffect.InitSlowEffect(flyingEffect, kkk);
-                arrowInterpolator.Update(kkk * 0.02f);
+                arrowInterpolator = Interpolator.CREATE(Interpolator.EaseType.Linear, 0, 1, flyingTime);
+                cameraSlowMoveEffect.InitSlowEffect(flyingEffect, flyingTime);
+                arrowInterpolator.Update(flyingTime * 0.02f);
             }
 
             gameController.ChangeState(GameState.Flying);
@@ -1117,10 +1117,10 @@ public class PlayerAiming : MonoBehaviour {
             if (flyingEffect == 4)
             {
                 float arrowYOffset = 2.0f * (c - c * c);
-                Vector3 newaim_XXXXX = new Vector3(newaim.x, arrowYOffset + newaim.y * (1 - c), newaim.z);
-                arrowTransform.rotation = Quaternion.LookRotation(newaim_XXXXX - arrowTransform.position);
-                arrowTransform.position = newaim_XXXXX;
-                lastAimPosition = newaim_XXXXX;
+                Vector3 newaimArc = new Vector3(newaim.x, arrowYOffset + newaim.y * (1 - c), newaim.z);
+                arrowTransform.rotation = Quaternion.LookRotation(newaimArc - arrowTransform.position);
+                arrowTransform.position = newaimArc;
+                lastAimPosition = newaimArc;
             }
             else
             {
@@ -1221,7 +1221,7 @@ public class PlayerAiming : MonoBehaviour {
             {
                 spriteTimeCountingDownVs_add.gameObject.SetActive(false);
             }
-            timerxxx += Time.deltaTime;
+            timerTotal += Time.deltaTime;
         }
         else
         {
