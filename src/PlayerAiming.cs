@@ -504,7 +504,7 @@ public class PlayerAiming : MonoBehaviour {
         Invoke("CheckChat0", 0.1f);
     }
     public void CheckChat0() {
-        _showChatX(0);
+        ShowNextChat(0);
     }
 
     public void DismissChat1() {
@@ -512,10 +512,10 @@ public class PlayerAiming : MonoBehaviour {
         Invoke("CheckChat1", 0.1f);
     }
     public void CheckChat1() {
-        _showChatX(1);
+        ShowNextChat(1);
     }
 
-    private void _showChatX(int j)
+    private void ShowNextChat(int j)
     {
         if(pending_chat_top[j] <= 0)
         {
@@ -581,7 +581,7 @@ public class PlayerAiming : MonoBehaviour {
 
         if (!textChat[i].gameObject.active)
         {
-            _showChatX(i);
+            ShowNextChat(i);
         }
     }
 
@@ -601,7 +601,7 @@ public class PlayerAiming : MonoBehaviour {
         }
     }
 
-    public void DestroyAndDestoryArrows()
+    public void DestroyArrows()
     {
         foreach (GameObject arrow in arrows)
         {
@@ -619,7 +619,7 @@ public class PlayerAiming : MonoBehaviour {
         timerTotal = 0f;//当前持续计时
         textConnectionIsSlow.SetActiveRecursively(false);
         Reset();
-        DestroyAndDestoryArrows();
+        DestroyArrows();
 
         if (GameVar.gameMode == GameMode.VsOnline)
         {
@@ -925,11 +925,11 @@ public class PlayerAiming : MonoBehaviour {
         Vector3 pos1 = new Vector3(crossPoint.x, crossPoint.y, 0);
         Vector3 pos2 = new Vector3(nowCrossPoint.x, nowCrossPoint.y, 0);
 
-        Vector3 aimVelocity = pos1 - pos2;
+        Vector3 aimOffset = pos1 - pos2;
 
-        aimTargetVelocity = aimVelocity;
+        aimTargetVelocity = aimOffset;
 
-        aimTargetVelocity = aimVelocityLength * (aimVelocity / aimTouchScale);
+        aimTargetVelocity = aimVelocityLength * (aimOffset / aimTouchScale);
         aimTargetVelocity.z = 0;
         float ratio = 0;
         if (aimTargetVelocity.magnitude > aimVelocityLength)
@@ -1317,7 +1317,7 @@ public class PlayerAiming : MonoBehaviour {
 
         opponentAimTargetOriginal = aimPos;
 
-        Vector3 data = transform.localEulerAngles;
+        Vector3 startEulerAngles = transform.localEulerAngles;
 
         Vector3 wPos = targetTransform.position + aimPos;
         opponentTargetPos = wPos;
@@ -1364,11 +1364,11 @@ public class PlayerAiming : MonoBehaviour {
             arrows.Add(arrow);
         }
 
-        transform.localEulerAngles = data;
+        transform.localEulerAngles = startEulerAngles;
 
-        opponentTargetStartEulerAngle.x = MathUtil.ClampAngle(data.x, -180, 180);
-        opponentTargetStartEulerAngle.y = MathUtil.ClampAngle(data.y, -180, 180);
-        opponentTargetStartEulerAngle.z = data.z;
+        opponentTargetStartEulerAngle.x = MathUtil.ClampAngle(startEulerAngles.x, -180, 180);
+        opponentTargetStartEulerAngle.y = MathUtil.ClampAngle(startEulerAngles.y, -180, 180);
+        opponentTargetStartEulerAngle.z = startEulerAngles.z;
     }
 
     public void UpdateVSAiming()
@@ -1424,13 +1424,13 @@ public class PlayerAiming : MonoBehaviour {
         Vector3 aim_YZ = new Vector3(0, aim.y, aim.z);
         Vector3 vec_YZ = new Vector3(0, vec.y, vec.z);
 
-        float angleX = Mathf.Clamp(Vector3.Dot(aim_XZ.normalized, vec_XZ.normalized), -1f, 1f);
-        float angleY = Mathf.Clamp(Vector3.Dot(aim_YZ.normalized, vec_YZ.normalized), -1f, 1f);
+        float cosX = Mathf.Clamp(Vector3.Dot(aim_XZ.normalized, vec_XZ.normalized), -1f, 1f);
+        float cosY = Mathf.Clamp(Vector3.Dot(aim_YZ.normalized, vec_YZ.normalized), -1f, 1f);
 
-        float _angleX = Mathf.Acos(angleX) * Mathf.Rad2Deg;
-        float _angleY = Mathf.Acos(angleY) * Mathf.Rad2Deg;
+        float angleX = Mathf.Acos(cosX) * Mathf.Rad2Deg;
+        float angleY = Mathf.Acos(cosY) * Mathf.Rad2Deg;
 
-        opponentTargetEulerAngle = new Vector3(MathUtil.ClampAngle(-_angleY, -180, 180), MathUtil.ClampAngle(_angleX, -180, 180), 0);
+        opponentTargetEulerAngle = new Vector3(MathUtil.ClampAngle(-angleY, -180, 180), MathUtil.ClampAngle(angleX, -180, 180), 0);
     }
 
     public void VSAddScore()
@@ -1471,8 +1471,8 @@ public class PlayerAiming : MonoBehaviour {
 		{
 			equipBowIndex = GameVar.GetBowEquipIndex() + 1;
 
-			int arrowIndex = equipBowIndex + 1;
-            aimTargetSpeed = (arrowIndex >= 7 ? 1.5f : Var.bowAimSpeedRatio[arrowIndex]) * 10f;
+			int bowIndex = equipBowIndex + 1;
+            aimTargetSpeed = (bowIndex >= 7 ? 1.5f : Var.bowAimSpeedRatio[bowIndex]) * 10f;
 		}
     }
 
