@@ -428,7 +428,7 @@ public class PlayerAiming : MonoBehaviour {
 				shoot_result.transform.FindChild("icon").gameObject.SetActive(false);
 				shoot_result.spriteName = "MISS";
 			} else {
-				if(GameVar.gameMode == GameMode.VsOnline && isTargetCenterShoot && score == LENGTH_PENDING) {
+				if(GameVar.gameMode == GameMode.VsOnline && isTargetCenterShoot && score == 10) {
 					shoot_result.spriteName = "12";
 					shoot_result.transform.FindChild("icon").gameObject.SetActive(false);
 					iSelf = 2;
@@ -1138,7 +1138,7 @@ public class PlayerAiming : MonoBehaviour {
 					if (score != -1) {
 							gameController.soundManager.PlaySound(SoundIds.SOUND_TARGET);
 					}
-					if (score == LENGTH_PENDING && isTargetCenterShoot) {
+					if (score == 10 && isTargetCenterShoot) {
 						gameController.soundManager.PlaySound (SoundIds.SOUND_PREFECT);
 					}
 				}
