@@ -588,12 +588,10 @@ public class PlayerAiming : MonoBehaviour {
     private string FixString(string msg) 
     {
         msg = msg.Trim();
-        char[] ch = { '\n' };
-        string[] arr = msg.Split(ch);
+        string[] arr = msg.Split('\n');
         if (arr.Length > 3)
         {
-            string[] newmessage = {arr[0].Trim() , "\n" ,arr[1].Trim(), "\n",arr[2].Trim(), "\n..." };
-            return string.Concat(newmessage);
+            return arr[0].Trim() + "\n" + arr[1].Trim() + "\n" + arr[2].Trim() + "\n...";
         }
         else
         {
@@ -795,10 +793,9 @@ public class PlayerAiming : MonoBehaviour {
 						ShowResult(new Vector3(Screen.width / 2, Screen.height / 2 + 50, Camera.main.transform.position.z));
 					}
 					timeDeadFloating -= Time.deltaTime;
-					if (GameVar.gameMode == GameMode.VsOnline && !(timeDeadFloating >= 0)) 
+					if (GameVar.gameMode == GameMode.VsOnline && timeDeadFloating < 0) 
 					{
-						int result = GameVar.CalcuGameResult();
-						GameVar.gameResult = result;
+						GameVar.gameResult = GameVar.CalcuGameResult();
 						
 						if (GameVar.gameResult != -1)
 						{
@@ -919,8 +916,8 @@ public class PlayerAiming : MonoBehaviour {
     }
 
     private void AutoUpdateAimVelocity() {
-        UnityEngine.Vector3 crossPoint = Camera.main.WorldToScreenPoint(GameVar.pvpAimPos);
-        UnityEngine.Vector3 nowCrossPoint = Camera.main.WorldToScreenPoint(guninfo.miaozhunxin.transform.position);
+        Vector3 crossPoint = Camera.main.WorldToScreenPoint(GameVar.pvpAimPos);
+        Vector3 nowCrossPoint = Camera.main.WorldToScreenPoint(guninfo.miaozhunxin.transform.position);
 
         Vector3 pos1 = new Vector3(crossPoint.x, crossPoint.y, 0);
         Vector3 pos2 = new Vector3(nowCrossPoint.x, nowCrossPoint.y, 0);
@@ -1209,7 +1206,7 @@ public class PlayerAiming : MonoBehaviour {
                     spriteTimeCountingDownVs.fillAmount = time / TIME_TOTAL;
                     if (time < 1)
                     {
-                        textTimeCountingDownVs.text = 0 + string.Format("{0:#.0}", time);
+                        textTimeCountingDownVs.text = "0" + string.Format("{0:#.0}", time);
                     }
                     else
                     {
@@ -1242,7 +1239,7 @@ public class PlayerAiming : MonoBehaviour {
                     }
                     else
                     {
-                        textTimeCountingDown.text = 0 + string.Format("{0:#.0}", time);
+                        textTimeCountingDown.text = "0" + string.Format("{0:#.0}", time);
                         spriteTimeCountingDown.gameObject.SetActive(false);
                     }
                     break;
@@ -1280,8 +1277,8 @@ public class PlayerAiming : MonoBehaviour {
         }
         else
         {
-            Vector3 temppPos = UICamera.FindCameraForLayer(spriteTimeCountingDown_add.gameObject.layer).camera.ScreenToWorldPoint(tempPos);
-            spriteTimeCountingDown_add.transform.position = new Vector3(temppPos.x, temppPos.y, temppPos.z);
+            Vector3 tempUIPos = UICamera.FindCameraForLayer(spriteTimeCountingDown_add.gameObject.layer).camera.ScreenToWorldPoint(tempPos);
+            spriteTimeCountingDown_add.transform.position = tempUIPos;
 
             spriteTimeCountingDown_add.color = Color.Lerp(Color.red, Color.green, spriteTimeCountingDown_add.fillAmount);
         }
