@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>The jobs of the game, played on the example's scene with its touches and frames.</summary>
+/// <summary>What the game does, played on the example's scene with its touches and frames.</summary>
 public class GameTests : IDisposable
 {
     private readonly TextWriter console = Console.Out;
